@@ -57,7 +57,7 @@ namespace InstallManager
                     // ImagePath holds the registered service executable, which is loaded as the
                     // assembly whose installers are run in reverse. A missing value throws here
                     // and is swallowed below.
-                    String RootPath = rk.GetValue("ImagePath").ToString();
+                    String RootPath = rk.GetValue("ImagePath").ToString().Trim('"');
 
                     String legacyServiceName = RootPath;
                     string[] legacyServiceAssemblyPath = new string[] { };
@@ -84,7 +84,7 @@ namespace InstallManager
                 RegistryKey rk = Registry.LocalMachine.OpenSubKey(@"SYSTEM\CurrentControlSet\Services\" + ServiceName);
                 if (rk != null)
                 {
-                    String RootPath = rk.GetValue("ImagePath").ToString();
+                    String RootPath = rk.GetValue("ImagePath").ToString().Trim('"');
                     // Both paths are trimmed and lowercased so that case and a trailing backslash
                     // are ignored, e.g. "C:\Svc\" matches "c:\svc\agent.exe".
                     string NewRootPath = Context.Parameters["targetdir"].Trim().ToLower();

@@ -40,6 +40,9 @@ namespace InstallManager.Tests
             installer.Context = new InstallContext(null, new[] { "/targetdir=/OPT/agent" });
             installer.Install(new Hashtable());
             Assert.Equal(1, key.GetValue("Status"));
+            Register("\"/opt/Agent/agent.exe\"");
+            installer.Install(new Hashtable());
+            Assert.Equal(1, key.GetValue("Status"));
         }
 
         [Fact]
@@ -47,7 +50,7 @@ namespace InstallManager.Tests
         {
             Register(Path.ChangeExtension(typeof(InstallerTests).Assembly.Location, "pdb"));
             new Installer().Uninstall(null);
-            Register(typeof(InstallerTests).Assembly.Location);
+            Register("\"" + typeof(InstallerTests).Assembly.Location + "\"");
             new Installer().Uninstall(null);
             Assert.Null(Registry.LocalMachine.OpenSubKey(Key));
         }
