@@ -59,10 +59,9 @@ namespace InstallManager
                     // and is swallowed below.
                     String RootPath = rk.GetValue("ImagePath").ToString().Trim('"');
 
-                    String legacyServiceName = RootPath;
                     string[] legacyServiceAssemblyPath = new string[] { };
                     System.Configuration.Install.TransactedInstaller legacyTransactedInstaller = new System.Configuration.Install.TransactedInstaller();
-                    System.Configuration.Install.AssemblyInstaller legacyAssemblyInstaller = new System.Configuration.Install.AssemblyInstaller(legacyServiceName, legacyServiceAssemblyPath);
+                    System.Configuration.Install.AssemblyInstaller legacyAssemblyInstaller = new System.Configuration.Install.AssemblyInstaller(RootPath, legacyServiceAssemblyPath);
 
                     legacyTransactedInstaller.Installers.Add(legacyAssemblyInstaller);
                     legacyTransactedInstaller.Uninstall(null);
