@@ -59,9 +59,8 @@ namespace InstallManager
                     // and is swallowed below.
                     String RootPath = rk.GetValue("ImagePath").ToString().Trim('"');
 
-                    string[] legacyServiceAssemblyPath = new string[] { };
                     System.Configuration.Install.TransactedInstaller legacyTransactedInstaller = new System.Configuration.Install.TransactedInstaller();
-                    System.Configuration.Install.AssemblyInstaller legacyAssemblyInstaller = new System.Configuration.Install.AssemblyInstaller(RootPath, legacyServiceAssemblyPath);
+                    System.Configuration.Install.AssemblyInstaller legacyAssemblyInstaller = new System.Configuration.Install.AssemblyInstaller(RootPath, new string[] { });
 
                     legacyTransactedInstaller.Installers.Add(legacyAssemblyInstaller);
                     legacyTransactedInstaller.Uninstall(null);
