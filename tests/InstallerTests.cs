@@ -4,6 +4,7 @@ using System.Configuration.Install;
 using System.IO;
 using Microsoft.Win32;
 using Xunit;
+using static System.ServiceProcess.ServiceControllerStatus;
 
 namespace InstallManager.Tests
 {
@@ -25,7 +26,7 @@ namespace InstallManager.Tests
         {
             RegistryKey key = Registry.LocalMachine.CreateSubKey(Key);
             key.SetValue("ImagePath", imagePath);
-            key.SetValue("Status", 4);
+            key.SetValue("Status", (int)Running);
             return key;
         }
 
@@ -36,13 +37,13 @@ namespace InstallManager.Tests
             Installer installer = new Installer();
             installer.Context = new InstallContext(null, new[] { "/targetdir=/opt/other" });
             installer.Install(new Hashtable());
-            Assert.Equal(4, key.GetValue("Status"));
+            Assert.Equal((int)Running, key.GetValue("Status"));
             installer.Context = new InstallContext(null, new[] { "/targetdir=/OPT/agent" });
             installer.Install(new Hashtable());
-            Assert.Equal(1, key.GetValue("Status"));
+            Assert.Equal((int)Stopped, key.GetValue("Status"));
             Register("\"/opt/Agent/agent.exe\"");
             installer.Install(new Hashtable());
-            Assert.Equal(1, key.GetValue("Status"));
+            Assert.Equal((int)Stopped, key.GetValue("Status"));
         }
 
         [Fact]
